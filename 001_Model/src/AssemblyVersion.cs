@@ -1,0 +1,4 @@
+using System.Reflection;
+
+[assembly: AssemblyFileVersion(AssetsEnergieVersion.FileVersion)]
+[assembly: AssemblyInformationalVersion(AssetsEnergieVersion.ProductVersion)]

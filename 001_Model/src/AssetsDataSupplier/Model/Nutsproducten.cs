@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace AssetsDataSupplier.Model
+{
+    /// <summary>
+    /// A named subclass of the list, giving a fixed type name for serialization.
+    /// </summary>
+    public class Nutsproducten : List<Nutsproduct>
+    {
+    }
+}

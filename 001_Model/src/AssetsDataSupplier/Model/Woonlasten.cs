@@ -1,0 +1,9 @@
+namespace AssetsDataSupplier.Model
+{
+    public class Woonlasten
+    {
+        public double totaalEnergieLasten;
+
+        public int aantalVertrekken;
+    }
+}

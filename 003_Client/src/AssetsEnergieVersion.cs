@@ -27,6 +27,7 @@ using System.Runtime.CompilerServices;
 //
 //
 
+[assembly: AssemblyVersion(AssetsEnergieVersion.ProductVersion)]
 [assembly: AssemblyFileVersion(AssetsEnergieVersion.FileVersion)]
 [assembly: AssemblyInformationalVersion(AssetsEnergieVersion.ProductVersion)]
 

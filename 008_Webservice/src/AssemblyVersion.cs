@@ -1,6 +1,8 @@
 using System;
 using System.Reflection;
 
+[assembly: AssemblyVersion(AssetsEnergieVersion.ProductVersion)]
+
 /// <summary>
 /// Versions: 
 ///             Architecturen          : version.release.build.buglevel

@@ -1,5 +1,10 @@
+using System.Reflection;
+
+[assembly: AssemblyVersion(AssetsEnergieVersion.ProductVersion)]
+[assembly: AssemblyFileVersion(AssetsEnergieVersion.FileVersion)]
+
 /// <summary>
-/// These constants are plain strings and are not read by the code shown.
+/// Constants feeding the assembly attributes above.
 /// </summary>
 internal static class AssetsEnergieVersion
 {

@@ -298,13 +298,13 @@ namespace Gardavik.Connector.Webservice
                 {
                     bestanden.Add(new Client.Bestand
                     {
-                        TypeBestand = Bestandstype.Energiecertificaat,
+                        TypeBestand = Bestandstype.Energielabel,
                         Inhoud = bytecontent
                     });
                 }
                 else
                 {
-                    bestanden.Add(new Client.Bestand { TypeBestand = Bestandstype.Energiecertificaat});
+                    bestanden.Add(new Client.Bestand { TypeBestand = Bestandstype.Energielabel});
 
                     rv.ErrorCode = errorCode;
                     rv.ErrorMessage = errorMessage;

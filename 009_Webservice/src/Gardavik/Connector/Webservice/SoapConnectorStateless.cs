@@ -508,7 +508,7 @@ namespace Gardavik.Connector.Webservice
                     password,
                     Start_yyyyMMddHHmmss,
                     End_yyyyMMddHHmmss,
-                    TYPE.ADDRESSES_ABGESCHLOSSEN);
+                    TYPE.AfgemeldeAdressenRange);
             }
 
 
@@ -548,7 +548,7 @@ namespace Gardavik.Connector.Webservice
                     password,
                     Start_yyyyMMddHHmmss,
                     End_yyyyMMddHHmmss,
-                    TYPE.ADDRESSES_GEMUTIERD);
+                    TYPE.GemuteerdeAdressenRange);
             }
 
         /// <summary>

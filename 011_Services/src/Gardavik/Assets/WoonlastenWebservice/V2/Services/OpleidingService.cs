@@ -60,7 +60,7 @@ namespace Gardavik.Assets.WoonlastenWebservice.V2.Services
                 // unspecified profile still gets a result.
                 case 0:
                 case 2:
-                    return AssetsDataSupplier.Model.Opleiding.Gemiddeld;
+                    return AssetsDataSupplier.Model.Opleiding.Midden;
                 case 3:
                     return AssetsDataSupplier.Model.Opleiding.Hoog;
                 default:

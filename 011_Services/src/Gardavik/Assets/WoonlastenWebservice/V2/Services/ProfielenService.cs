@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Xml.Serialization;
 using Gardavik.Assets.WoonlastenWebservice.V2.WCFService.Contracts.DataContracts;
 
 namespace Gardavik.Assets.WoonlastenWebservice.V2.Services
@@ -15,6 +17,26 @@ namespace Gardavik.Assets.WoonlastenWebservice.V2.Services
         public static ProfielenService Instance { get { return LazyInstance.Value; } }
 
         private ProfielenService() { }
+
+        /// <summary>
+        /// Reads the base-profiles XML file and deserializes it as T, with the same argument and
+        /// file checks as NutsproductenService.ReadFinancieel.
+        /// </summary>
+        public T ReadBasisprofielen<T>(string bestandsnaam) where T : BasisprofielenDefinitie, new()
+        {
+            if (string.IsNullOrEmpty(bestandsnaam))
+                throw new ArgumentException("De bestandsnaam mag niet null of leeg zijn");
+            if (!File.Exists(bestandsnaam))
+                throw new FileNotFoundException("Het bestand met de basisprofielen bestaat niet", bestandsnaam);
+
+            T basisprofielen;
+            var serializer = new XmlSerializer(typeof(T));
+            using (var reader = new StreamReader(bestandsnaam))
+            {
+                basisprofielen = (T)serializer.Deserialize(reader);
+            }
+            return basisprofielen;
+        }
 
         /// <summary>
         /// Copies only the partner flag and each person's income and birth date; the education

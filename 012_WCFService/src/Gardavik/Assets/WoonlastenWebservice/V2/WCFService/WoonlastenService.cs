@@ -14,6 +14,7 @@ using AssetsDataSupplier;
 using AssetsDataSupplier.Model;
 using BetaalbaarheidsClassificatie;
 using Adres = Gardavik.Assets.WoonlastenWebservice.V2.WCFService.Contracts.DataContracts.Adres;
+using Woninggegevens = Gardavik.Assets.WoonlastenWebservice.V2.WCFService.Contracts.DataContracts.Woninggegevens;
 
 namespace Gardavik.Assets.WoonlastenWebservice.V2.WCFService
 {

@@ -61,10 +61,15 @@ namespace Gardavik.Assets.WoonlastenWebservice.V2.WCFService
 
                 return woonlastenResponse;
             }
+            catch (FaultException<Foutbericht>)
+            {
+                // A validation fault already lists every message and goes to the client as it is.
+                throw;
+            }
             catch (Exception exception)
             {
-                // Any failure, including a FaultException thrown for validation, is wrapped here
-                // in a new fault. Its reason becomes the message of the caught exception.
+                // Any other failure is wrapped here in a new fault. Its reason becomes the message
+                // of the caught exception.
                 throw GetFaultException(exception);
             }
         }
@@ -92,6 +97,10 @@ namespace Gardavik.Assets.WoonlastenWebservice.V2.WCFService
                     }
                 };
 
+            }
+            catch (FaultException<Foutbericht>)
+            {
+                throw;
             }
             catch (Exception exception)
             {

@@ -1,0 +1,20 @@
+#!/usr/bin/env bash
+# Builds and starts one of the programs, in the foreground until stopped (Ctrl+C):
+#   bash run.sh woonlasten     the Woonlasten WCF service on http://127.0.0.1:8090/WoonlastenService
+set -euo pipefail
+cd "$(dirname "$0")"
+root=$(pwd)
+export MONO_IOMAP=all
+
+bash build.sh > /dev/null
+
+case "${1:-}" in
+  woonlasten)
+    cd 012_WCFServiceHost/bin/Debug
+    exec mono WoonlastenServiceHost.exe
+    ;;
+  *)
+    sed -n '2,/^set/p' "$0" | grep '^#' >&2
+    exit 2
+    ;;
+esac

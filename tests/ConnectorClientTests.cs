@@ -187,12 +187,14 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void Disconnect_ClosesTheConnection()
+        public void Disconnect_ClosesTheConnectionAndConnectOpensANewOne()
         {
             var connector = Connect();
             Assert.True(connector.GardavikTCPClient.Disconnect());
             Assert.False(connector.GardavikTCPClient.Connected);
             Assert.Throws<ArgumentException>(() => connector.GardavikTCPClient.Disconnect());
+            Assert.True(connector.GardavikTCPClient.Connect("Test", out var message), message);
+            Assert.True(connector.Database.SetDefaultDatabase(out _, out _, out _));
         }
     }
 }

@@ -161,9 +161,8 @@ namespace Gardavik.Connector.Client
             message = string.Empty;
             if (tcpclient == null)
             {
-                // A TcpClient cannot be reused after Close, but Disconnect does not clear the
-                // field, so reconnecting after Disconnect goes through the attempts with the
-                // closed client.
+                // A TcpClient cannot be reused after Close; Disconnect therefore puts a new one in
+                // its place, so reconnecting after Disconnect uses a fresh client.
                 Init();
             }
 
@@ -285,6 +284,7 @@ namespace Gardavik.Connector.Client
             }
 
             tcpclient.Close();
+            Init();
 
             if (Logenabled)
             {

@@ -42,8 +42,8 @@ namespace Gardavik.Connector.Webservice
         private const string ConfigBase = "bin";        // Used for building the configfilename
         private const string ConfigFile = "wsconfig.xml";
 
-        // Date format to parse strings, used by some web methods
-        private const string DateParse = "yyyyMMddHHmmss";
+        // Date formats to parse strings, used by some web methods; a date alone is allowed too
+        private static readonly string[] DateParse = { "yyyyMMddHHmmss", "yyyyMMdd" };
 
 
         #region private delegates
@@ -834,7 +834,7 @@ namespace Gardavik.Connector.Webservice
             try
             {
                 Startdate = DateTime.ParseExact(yyyyMMddHHmmss, DateParse,
-                    CultureInfo.InvariantCulture);
+                    CultureInfo.InvariantCulture, DateTimeStyles.None);
             }
             catch (ArgumentNullException an)
             {
@@ -888,7 +888,7 @@ namespace Gardavik.Connector.Webservice
             try
             {
                 Enddate = DateTime.ParseExact(yyyyMMddHHmmss, DateParse,
-                    CultureInfo.InvariantCulture);
+                    CultureInfo.InvariantCulture, DateTimeStyles.None);
             }
             catch (ArgumentNullException an)
             {

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Text.Json;
@@ -407,8 +408,8 @@ namespace Database_upgrade
                 }
             }
 
-            // The update scripts only work from version 10 onwards.
-            if (dbVersie < 10000000)
+            // The update scripts only work from version 10 onwards (100000000 is 10.0.0.0).
+            if (dbVersie < 100000000)
             {
                 Program.SetExitValue(ExitCodes.ErrorReadingVersionNumber, arguments);
                 State = States.initialized;
@@ -587,17 +588,18 @@ namespace Database_upgrade
                         }
                     }
 
-                    // Nothing newer was found. If no script has run yet in this upgrade, there is
-                    // nothing to do, and the final script is not run either.
+                    // Nothing newer was found. This undoes the earlier increment, so the version
+                    // logged and reported stays the version of the last script applied, or the
+                    // version read when none ran.
+                    dbVersie--;
+
+                    // If no script has run yet in this upgrade, there is nothing to do, and the
+                    // final script is not run either. Otherwise the final script follows.
                     if (!geupdate)
                     {
                         return false;
                     }
 
-                    // This undoes the earlier increment, so the version logged and reported stays
-                    // the version of the last script applied. Only then does the final script
-                    // follow.
-                    dbVersie--;
                     State = States.postUpgrade;
                     BepaalPostUpdatescriptNaam();
                     return true;
@@ -769,7 +771,8 @@ namespace Database_upgrade
                         }
 
                         var service = int.Parse(serviceDir.Substring(serviceDir.Length - 2));
-                        foreach (var file in Directory.GetFiles(serviceDir))
+                        // In name order, so the scripts of one folder are found in version order.
+                        foreach (var file in Directory.GetFiles(serviceDir).OrderBy(f => f))
                         {
                             if (!file.Contains("mssql-script-v"))
                             {
@@ -1327,7 +1330,8 @@ namespace Database_upgrade
         }
 
         /// <summary>
-        /// In automode both buttons are pressed in code when the form first shows. Dialogs are
+        /// In automode both buttons are pressed in code when the form first shows; Upgrade only
+        /// when the version check left the form ready for it, otherwise the run ends. Dialogs are
         /// suppressed, and the sysadmin question counts as "no".
         /// </summary>
         private void RunAutoMode(object sender, EventArgs e)
@@ -1338,7 +1342,8 @@ namespace Database_upgrade
             }
 
             BtnGetDbversionClick(sender, e);
-            BtnUpgradeClick(sender, e);
+            if (State == States.readyForUpgrade) BtnUpgradeClick(sender, e);
+            else OperationFinished();
         }
 
         /// <summary>

@@ -76,11 +76,12 @@ namespace Installatiescherm
             // The setup and its working folder are anchored at the launcher's folder rather than
             // the current directory, so they are still found when the launcher is started from a
             // shortcut.
-            var applicationPath = Path.Combine(Application.StartupPath, Path.Combine(applicationDirectory, applicationName));
+            var applicationFolder = Path.Combine(Application.StartupPath, applicationDirectory);
+            var applicationPath = Path.Combine(applicationFolder, applicationName);
 
             // In .NET Framework, UseShellExecute defaults to true, so the shell starts the setup
             // and can show its elevation prompt.
-            var applicationProcess = new Process {StartInfo = {FileName = applicationPath, WorkingDirectory = Path.Combine(Application.StartupPath, applicationDirectory)}};
+            var applicationProcess = new Process {StartInfo = {FileName = applicationPath, WorkingDirectory = applicationFolder}};
 
             try
             {

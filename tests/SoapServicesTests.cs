@@ -17,11 +17,12 @@ namespace BackEnd.Tests
     public sealed class SoapHost : IDisposable
     {
         public readonly string Url;
+        public readonly int ConnectorPort = StandIns.FreePort();
         private readonly Process process;
 
         public SoapHost()
         {
-            int port = StandIns.FreePort(), connector = StandIns.FreePort();
+            int port = StandIns.FreePort(), connector = ConnectorPort;
             Url = $"http://127.0.0.1:{port}/";
             var webroot = Path.Combine(Path.GetTempPath(), "soap-" + port);
             Directory.CreateDirectory(Path.Combine(webroot, "bin"));
@@ -63,11 +64,13 @@ namespace BackEnd.Tests
         private const string Stateless = "Gardavik.GardavikConnector.Webservices";
         private static readonly Guid Rotterdam = new Guid("c0000000-0000-4000-8000-00000000000c");
         private readonly string url;
+        private readonly int connectorPort;
         private readonly CookieContainer session = new CookieContainer();
 
         public SoapServicesTests(SoapHost host)
         {
             url = host.Url;
+            connectorPort = host.ConnectorPort;
         }
 
         /// <summary>A SOAP 1.1 call; the method's Result element.</summary>
@@ -111,6 +114,11 @@ namespace BackEnd.Tests
             Assert.Equal("true", Soap("Login", "<username>test</username><password>test-wachtwoord</password>").Value);
             Ok(Soap("ConnectToDB"));
         }
+
+        /// <summary>The established connections to the Connector stand-in, from the kernel's table.</summary>
+        private int ConnectorConnections() => File.ReadLines("/proc/net/tcp").Skip(1)
+            .Select(line => line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            .Count(fields => fields[2].EndsWith(":" + connectorPort.ToString("X4")) && fields[3] == "01");
 
         private static string Bytes(XElement result, int index = 0)
         {
@@ -249,8 +257,11 @@ namespace BackEnd.Tests
         [Fact]
         public void Logout_EndsTheSession()
         {
+            var open = ConnectorConnections();
             LoginAndConnect();
+            Assert.Equal(open + 1, ConnectorConnections());
             Assert.Equal("true", Soap("Logout").Value);
+            Assert.Equal(open, ConnectorConnections());
             Fails(Soap("Get_ID"), 201);
         }
 

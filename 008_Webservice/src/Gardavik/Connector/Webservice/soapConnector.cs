@@ -618,9 +618,8 @@ namespace Gardavik.Connector.Webservice
         {
             try
             {
-                // The connector field is null at this point in a fresh instance, because
-                // Checkconnected does not read the session, so Disconnect is only reached if the
-                // field was set otherwise.
+                // Checkconnected tests the connector field, so the session connector is loaded first.
+                connector = GetSession();
                 if (Checkconnected())
                 {
                     connector.GardavikTCPClient.Disconnect();

@@ -24,7 +24,7 @@ nginx -p "$run" -e "$run/error.log" -c "$run/nginx.conf" &
 pids+=($!)
 
 for _ in $(seq 120); do
-  [ "$(curl -s -o /dev/null -w '%{http_code}' "http://127.0.0.1:$port/SoapConnector.asmx")" = 200 ] && break
+  [ "$(curl -s -o /dev/null -w '%{http_code}' "http://127.0.0.1:$port/SoapConnector.asmx?wsdl")" = 200 ] && break
   sleep 0.5
 done
 echo "SoapConnector:          http://127.0.0.1:$port/SoapConnector.asmx"

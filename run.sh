@@ -19,9 +19,9 @@ sqlserver() {
   for _ in $(seq 50); do (echo > /dev/tcp/127.0.0.1/14330) 2> /dev/null && break; sleep 0.2; done
 }
 
-# a WinForms program on the display, or else under Xvfb
+# a WinForms program on the display, or else under Xvfb without its reset between connections
 winforms() {
-  if [ -n "${DISPLAY:-}" ]; then mono "$@"; else xvfb-run -a mono "$@"; fi
+  if [ -n "${DISPLAY:-}" ]; then mono "$@"; else xvfb-run -a -s -noreset mono "$@"; fi
 }
 
 case "${1:-}" in

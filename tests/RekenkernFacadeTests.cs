@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using AssetsDataSupplier.Model;
@@ -49,6 +50,11 @@ namespace BackEnd.Tests
             var elektrisch = Facade.calculateMaatwerkEnergieVerbruik(Adres("9999 ZZ", 7, "b"), Huishouden(true), financieel, false, dir, connectionString);
             Assert.True(elektrisch.energieResult.gasverbruik < result.energieResult.gasverbruik);
             Assert.True(elektrisch.energieResult.elektriciteitsverbruik > result.energieResult.elektriciteitsverbruik);
+
+            // The serializers are made once, not in a new generated assembly for every call.
+            var gemaakt = AppDomain.CurrentDomain.GetAssemblies().Count(a => a.IsDynamic);
+            for (var i = 0; i < 10; i++) Facade.calculateMaatwerkEnergieVerbruik(Adres("9999ZZ", 7, "B"), Huishouden(true), financieel, false, dir, connectionString);
+            Assert.True(AppDomain.CurrentDomain.GetAssemblies().Count(a => a.IsDynamic) - gemaakt < 10);
         }
 
         [Fact]

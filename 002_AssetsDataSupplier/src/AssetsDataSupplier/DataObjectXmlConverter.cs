@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Text;
 using System.Xml;
@@ -12,6 +13,13 @@ namespace AssetsDataSupplier
   /// </summary>
   public static class DataObjectXmlConverter
   {
+    /// <summary>
+    /// XmlSerializer builds a new assembly for every serializer made with a root override and
+    /// never unloads it, so one is kept per type and root name.
+    /// </summary>
+    private static readonly ConcurrentDictionary<Tuple<Type, string>, XmlSerializer> RootSerializers =
+      new ConcurrentDictionary<Tuple<Type, string>, XmlSerializer>();
+
     public static T convertXmlToDataObject<T>(in string xml)
     {
       XmlSerializer serializer = new XmlSerializer(typeof(T));
@@ -36,8 +44,8 @@ namespace AssetsDataSupplier
       XmlSerializer serializer;
       if (!String.IsNullOrEmpty(rootAttrib))
       {
-        XmlRootAttribute xRoot = new XmlRootAttribute(rootAttrib);
-        serializer = new XmlSerializer(typeof(T), xRoot);
+        serializer = RootSerializers.GetOrAdd(Tuple.Create(typeof(T), rootAttrib),
+          key => new XmlSerializer(key.Item1, new XmlRootAttribute(key.Item2)));
       }
       else
       {

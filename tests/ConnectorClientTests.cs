@@ -1,6 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using Gardavik.Connector.Client;
 using Xunit;
 
@@ -18,10 +22,10 @@ namespace BackEnd.Tests
             port = standIn.Port;
         }
 
-        private Connector Connect(bool database = true)
+        private Connector Connect(bool database = true, int? servicePort = null)
         {
             var connector = new Connector();
-            connector.GardavikTCPClient.Port = port;
+            connector.GardavikTCPClient.Port = servicePort ?? port;
             Assert.True(connector.GardavikTCPClient.Connect("Test", out var message), message);
             Assert.EndsWith("Majorversie :80", message);
             if (database) Assert.True(connector.Database.SetDefaultDatabase(out _, out _, out _));
@@ -110,10 +114,10 @@ namespace BackEnd.Tests
         {
             var connector = Connect();
             connector.Address.SetAddressByVHE("VHE0103");
-            var set = new AddressSetSet { Straat = "Nieuwe Laan", Woonplaats = "" };
+            var set = new AddressSetSet { Straat = "Coöperatielaan", Woonplaats = "" };
             Assert.True(connector.Set.Adresset(false, set, out _, out _));
             Assert.True(connector.Get.AdresSet(out var gelezen, out _, out _));
-            Assert.Equal("Nieuwe Laan", gelezen.Straat);
+            Assert.Equal("Coöperatielaan", gelezen.Straat);
             Assert.Equal("Den Haag", gelezen.Woonplaats);
             Assert.Equal("2511CV", gelezen.Postcode);
 
@@ -184,6 +188,42 @@ namespace BackEnd.Tests
             Assert.False(connector.Get.Eenheid(out _, out code, out message));
             Assert.Equal(5, code);
             Assert.Equal("Adres niet gevonden", message);
+        }
+
+        /// <summary>A service on a free port that answers each EXEC with the next answer, then closes.</summary>
+        private static int Service(params string[] answers)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Task.Run(() =>
+            {
+                using (var client = listener.AcceptTcpClient())
+                {
+                    var reader = new StreamReader(client.GetStream(), Encoding.ASCII);
+                    foreach (var answer in answers)
+                    {
+                        while (reader.ReadLine() != "EXEC")
+                        {
+                        }
+                        var bytes = Encoding.ASCII.GetBytes(answer);
+                        client.GetStream().Write(bytes, 0, bytes.Length);
+                    }
+                }
+                listener.Stop();
+            });
+            return ((IPEndPoint)listener.LocalEndpoint).Port;
+        }
+
+        [Fact]
+        public void Get_FailsWhenTheServiceClosesInTheMiddleOfAnAnswer()
+        {
+            var connector = Connect(false, Service("OK\n80\n", "OK\n100\nabc"));
+            var file = Task.Run(() => connector.Get.CertificaatBestand(out _, out _, out _));
+            Assert.IsType<IOException>(Assert.Throws<AggregateException>(() => file.Wait(10000)).InnerException);
+
+            connector = Connect(false, Service("OK\n80\n", "OK\n\nDorpsstraat 1\n1234AB\n"));
+            Assert.False(connector.Get.AdresSet(out _, out var code, out _));
+            Assert.Equal(199, code);
         }
 
         [Fact]

@@ -35,6 +35,7 @@ namespace Gardavik.Connector.Client
         /// </summary>
         private const string EndOfLineString = "#EOL#";
         private const string EndOfLineCarriageReturn = "\r\n";
+        private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
 
         private TcpClient tcpclient;
         private Connector conn;
@@ -53,11 +54,10 @@ namespace Gardavik.Connector.Client
             get { return port; }
             set
             {
-                // Both bounds are excluded, so the accepted range is -32767 to 32766; 32767 and
-                // any higher port throw.
-                if (value <= short.MinValue || value >= short.MaxValue)
+                // Any TCP port, 0 to 65535, is accepted; anything outside that range throws.
+                if (value < IPEndPoint.MinPort || value > IPEndPoint.MaxPort)
                 {
-                    throw new ArgumentOutOfRangeException(string.Format("Value must be between {0} and {1}", short.MinValue, short.MaxValue));
+                    throw new ArgumentOutOfRangeException(string.Format("Value must be between {0} and {1}", IPEndPoint.MinPort, IPEndPoint.MaxPort));
                 }
 
                 port = value;
@@ -258,8 +258,9 @@ namespace Gardavik.Connector.Client
                 }
                 else if (!connected)
                 {
-                    // The socket is left open on this path, unlike after a version mismatch.
+                    // The socket is closed here too, as after a version mismatch.
                     message = message + " The service ondersteunt geen Majorversion. Service is verouderd, update de Windows service.";
+                    if (tcpclient.Connected) Disconnect();
                 }
                 else
                 {
@@ -330,9 +331,9 @@ namespace Gardavik.Connector.Client
                 line = line + Convert.ToChar(EndOfLine); //mark end of the line to the server
                 strm = tcpclient.GetStream();
 
-                // ASCII encoding turns every non-ASCII character into '?', so accented letters in
-                // values do not reach the server.
-                var chars = Encoding.ASCII.GetBytes(line);
+                // Latin-1, one byte per character, as the lines are read back: accented letters in
+                // values reach the server as they are.
+                var chars = Latin1.GetBytes(line);
                 strm.Write(chars, Offset, chars.Length);
 
                 success = true;
@@ -401,7 +402,6 @@ namespace Gardavik.Connector.Client
         public bool ReceiveLine(out int iout, out string message)
         {
             message = string.Empty;
-            strm = tcpclient.GetStream();
             var success = true;
             var okeOrFail = false;
             string answer;
@@ -413,6 +413,8 @@ namespace Gardavik.Connector.Client
             // eerste lijn moet OK of FAIL zijn
             try
             {
+                // Inside the try, so a client that is not connected gets false and a message.
+                strm = tcpclient.GetStream();
                 // Bytes are read one at a time and cast to char, so only single-byte characters
                 // arrive intact; a closed stream ends the loop with whatever text has been read.
                 while (strm.Read(bbyte, Offset, 1) > 0)
@@ -614,9 +616,12 @@ namespace Gardavik.Connector.Client
                 {
                     Connector.Log.Info(string.Format("Aantalbytes:{0} ",aantalBytes));
                     // A read can return fewer bytes than asked for, so the loop counts down by the
-                    // number actually read. A read that returns 0 after the peer closes makes the
-                    // loop spin forever.
+                    // number actually read. A read that returns 0 means the peer closed early.
                     var bytesgetal = strm.Read(bytes, Offset, Buffersize);
+                    if (bytesgetal == 0)
+                    {
+                        throw new IOException("Verbinding gesloten, " + aantalBytes + " bytes van het bestand ontbreken");
+                    }
                     for (var i = 0; i < bytesgetal; i++)
                     {
                         memstr.WriteByte(bytes[i]);
@@ -725,10 +730,9 @@ namespace Gardavik.Connector.Client
             catch (Exception ex)
             {
                 Error.SetExceptionError(ex, out _, out errorOut, out message, Logenabled);
+                return false;
             }
 
-            // Returns true even when reading the fields threw; only errorOut and message show the
-            // failure.
             return true;
         }
 
@@ -750,6 +754,11 @@ namespace Gardavik.Connector.Client
                     }
                     bs.Append(Convert.ToChar(bbyte[0]));
                 }
+                // Without the end of the line the stream was closed in the middle of the answer.
+                if (bbyte[0] != EndOfLine)
+                {
+                    throw new IOException("Verbinding gesloten voor het einde van de regel");
+                }
                 answer = bs.ToString();
                 if (Logenabled)
                 {
@@ -758,13 +767,12 @@ namespace Gardavik.Connector.Client
             }
             catch (Exception ex)
             {
-                // A read error comes back as the exception text in place of a value, so callers
-                // cannot tell it apart from data.
-                answer = ex.Message;
+                // A read error goes to the caller, which reports the call as failed.
                 if (Logenabled)
                 {
-                    Connector.Log.Error("Answer: " + answer);
+                    Connector.Log.Error("Answer: " + ex.Message);
                 }
+                throw;
             }
             return answer;
         }

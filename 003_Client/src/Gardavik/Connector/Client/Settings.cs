@@ -25,7 +25,7 @@ namespace Gardavik.Connector.Client
         {
             // The DateTime overload never fails validation and only clamps, then formats and goes
             // through the string check.
-            return IsDateValid(ref date) && SetStartDate(date.ToString(DateString));
+            return IsDateValid(ref date) && SetStartDate(date.ToString(DateString, System.Globalization.CultureInfo.InvariantCulture));
         }
 
         public bool SetStartDate(string date)
@@ -35,7 +35,7 @@ namespace Gardavik.Connector.Client
 
         public bool SetEndDate(DateTime date)
         {
-            return IsDateValid(ref date) && SetEndDate(date.ToString(DateString));
+            return IsDateValid(ref date) && SetEndDate(date.ToString(DateString, System.Globalization.CultureInfo.InvariantCulture));
         }
 
         public bool SetEndDate(string date)
@@ -83,7 +83,7 @@ namespace Gardavik.Connector.Client
                 // "16000101000000" becomes "17530101000000".
                 if (userdate < MSSQLStartdate)
                 {
-                    datum = MSSQLStartdate.ToString(DateString);
+                    datum = MSSQLStartdate.ToString(DateString, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 return true;
             }

@@ -17,7 +17,7 @@ namespace BackEnd.Tests
     public sealed class SoapHost : IDisposable
     {
         public readonly string Url;
-        public readonly int ConnectorPort = StandIns.FreePort();
+        public readonly int ConnectorPort = StandIns.FreePort(61000, 65000);
         private readonly Process process;
 
         public SoapHost()

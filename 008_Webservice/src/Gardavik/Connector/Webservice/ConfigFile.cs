@@ -14,7 +14,7 @@ namespace Gardavik.Connector.Webservice
 
         private const string HOST = "127.0.0.1";
 
-        private const Int16 Port = 25000;
+        private const int Port = 25000;
 
         private const string DefaultDB = "DEFAULT";
 
@@ -44,7 +44,7 @@ namespace Gardavik.Connector.Webservice
 
         public string Host { get; private set; }
 
-        public Int16 PortNumber { get; private set; }
+        public int PortNumber { get; private set; }
 
         public string FileName { private get; set; }
 
@@ -108,8 +108,8 @@ namespace Gardavik.Connector.Webservice
                 XmlNode portNode = doc.SelectSingleNode(XMLPort);
                 if (!String.IsNullOrEmpty(portNode?.InnerText))
                 {
-                    Int16 port;
-                    if (Int16.TryParse(portNode.InnerText, out port))
+                    int port;
+                    if (int.TryParse(portNode.InnerText, out port))
                     {
                         PortNumber = port;
                     }
@@ -143,7 +143,8 @@ namespace Gardavik.Connector.Webservice
                         if (userNameNode != null)
                         {
                             XmlNode passwordNode = node.SelectSingleNode("Password");
-                            if (passwordNode != null)
+                            // A user listed twice keeps its first password, and the users after it still load.
+                            if (passwordNode != null && !unamepw.ContainsKey(userNameNode.InnerText))
                             {
                                 unamepw.Add(userNameNode.InnerText, passwordNode.InnerText);
                             }
@@ -171,9 +172,11 @@ namespace Gardavik.Connector.Webservice
             {
                 user = string.Empty;
             }
-            if (password == null)
+            if (string.IsNullOrEmpty(password))
             {
-                password = String.Empty;
+                // No login without a password, so the empty user that stands in for a missing
+                // user list grants nothing.
+                return false;
             }
 
             try

@@ -31,7 +31,7 @@ namespace Gardavik.Connector.Webservice
         /// Dates with a year before this one are replaced with this value by CorrigeerDateTime
         /// before they reach the connector.
         /// </summary>
-        private readonly DateTime MSSQLMinDate = new DateTime(1735, 1, 1, 0, 0, 0);
+        private readonly DateTime MSSQLMinDate = new DateTime(1753, 1, 1, 0, 0, 0);
     
         // Config Session variables used by this Server
         private const string SessieNaam = "conn";  // Name used for identifying a Session uniquely
@@ -862,8 +862,8 @@ namespace Gardavik.Connector.Webservice
 
             try
             {
-                // Years before 1735 are clamped so that the date is never earlier than
-                // MSSQLMinDate; for example 0001-01-01 becomes 1735-01-01.
+                // Years before 1753 are clamped so that the date is never earlier than
+                // MSSQLMinDate; for example 0001-01-01 becomes 1753-01-01.
                 CorrigeerDateTime(ref Startdate);
                 rv.Succesful = connector.Settings.SetStartDate(Startdate);
                 rv.ErrorCode = errorCode;
@@ -1057,7 +1057,7 @@ namespace Gardavik.Connector.Webservice
       
     private void CorrigeerDateTime(ref DateTime checkdate)
         {
-            // Only the year is compared, so any date in 1735 or later passes unchanged.
+            // Only the year is compared, so any date in 1753 or later passes unchanged.
             if (checkdate.Year < MSSQLMinDate.Year)
             {
                 Log.Info("Datum wordt gecorrigeerd : " + checkdate.ToShortDateString());

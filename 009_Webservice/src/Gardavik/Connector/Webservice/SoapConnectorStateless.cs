@@ -581,12 +581,14 @@ namespace Gardavik.Connector.Webservice
                     return rv;
                 }
 
-                // This call must succeed before the dates are set. A failure here returns without
-                // disconnecting or logging off.
+                // This call must succeed before the dates are set. A failure here disconnects and
+                // logs off before it returns.
                 var rvset_VHE = sc.Address_SetAddressByVHE("");
                 if (!rvset_VHE.Succesful)
                 {
                     CopyFaultyReturnValue(rvset_VHE, rv);
+                    DisconnectDB();
+                    Logoff();
                     return rv;
                 }
 

@@ -170,11 +170,15 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void GetWoonlasten_UnknownAddressIsAFault()
+        public void GetWoonlasten_UnknownOrInvalidAddressIsAFault()
         {
             var (status, body) = Call("GetWoonlasten", Adres("5611AA", 11) + "<huur>600</huur><servicekosten>0</servicekosten><isZelfstandigeWoning>true</isZelfstandigeWoning>");
             Assert.Equal(500, status);
             Assert.Contains("Adres niet gevonden", Value(body, "Omschrijving"));
+
+            body = Call("GetWoonlasten", Adres("0611AA", 10) + "<huur>600</huur><servicekosten>0</servicekosten><isZelfstandigeWoning>true</isZelfstandigeWoning>").body;
+            Assert.Equal("Validation Error", Value(body, "faultstring"));
+            Assert.Contains("Postcode voldoet niet aan het formaat", Value(body, "Details"));
         }
 
         [Fact]

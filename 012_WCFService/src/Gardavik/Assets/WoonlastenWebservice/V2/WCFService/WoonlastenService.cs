@@ -114,40 +114,46 @@ namespace Gardavik.Assets.WoonlastenWebservice.V2.WCFService
             Log.Info("GetWoninggegevens is aangeroepen");
             Log.Trace("GetWoninggegevens is aangeroepen met parameter: Adres=" + (adres == null ? "null" : adres.ToString(";")));
 
-            // There is no try/catch and no null check on adres in this method. A null adres or a
-            // supplier error reaches the client as an unwrapped exception, not as a Foutbericht
-            // fault.
-            AssetsDataSupplier.Model.WoninggegevensResult result = AssetsDataSupplier.AssetsDataSupplier.getWoninggegevens(new AssetsDataSupplier.Model.Adres()
+            // A missing address or a supplier error comes back as a Foutbericht fault, as in the
+            // other operations.
+            try
             {
-                postCode = adres.Postcode,
-                huisNummer = adres.Huisnummer,
-                huisNummerToevoeging = adres.Huisnummertoevoeging,
-                volgNummer = adres.Volgnummer
-            }, Configuration.ConnectionString);
-
-            // The supplier reports failure through notifications, not by throwing. Every error is
-            // joined with a newline, so two errors give "a\nb\n".
-            if(result.notifications.errors.Count > 0)
-            {
-                string errorString = result.notifications.errors.Aggregate("", (current, error) => current + error + "\n");
-                throw new Exception("Calculation not successful contained the following errors: \n" + errorString);
-            }
-
-            return new WoninggegevensResponse
-            {
-                Adres = adres,
-                Woninggegevens = new Woninggegevens
+                AssetsDataSupplier.Model.WoninggegevensResult result = AssetsDataSupplier.AssetsDataSupplier.getWoninggegevens(new AssetsDataSupplier.Model.Adres()
                 {
-                    VHE = result.woninggegevens.vhe,
-                    Bouwjaar = result.woninggegevens.bouwjaar,
-                    Woningtype = new Woningtype(0, result.woninggegevens.woningType),
-                    Woningsubtype = new Woningsubtype(0, result.woninggegevens.woningsubType),
-                    Gebruiksoppervlak = result.woninggegevens.gebruiksoppervlakte,
-                    EnergieIndex = result.woninggegevens.energieindex,
-                    Energielabel = result.woninggegevens.energielabel,
-                    Opnamedatum = result.woninggegevens.opnamedatum
+                    postCode = adres.Postcode,
+                    huisNummer = adres.Huisnummer,
+                    huisNummerToevoeging = adres.Huisnummertoevoeging,
+                    volgNummer = adres.Volgnummer
+                }, Configuration.ConnectionString);
+
+                // The supplier reports failure through notifications, not by throwing. Every error is
+                // joined with a newline, so two errors give "a\nb\n".
+                if(result.notifications.errors.Count > 0)
+                {
+                    string errorString = result.notifications.errors.Aggregate("", (current, error) => current + error + "\n");
+                    throw new Exception("Calculation not successful contained the following errors: \n" + errorString);
                 }
-            };
+
+                return new WoninggegevensResponse
+                {
+                    Adres = adres,
+                    Woninggegevens = new Woninggegevens
+                    {
+                        VHE = result.woninggegevens.vhe,
+                        Bouwjaar = result.woninggegevens.bouwjaar,
+                        Woningtype = new Woningtype(0, result.woninggegevens.woningType),
+                        Woningsubtype = new Woningsubtype(0, result.woninggegevens.woningsubType),
+                        Gebruiksoppervlak = result.woninggegevens.gebruiksoppervlakte,
+                        EnergieIndex = result.woninggegevens.energieindex,
+                        Energielabel = result.woninggegevens.energielabel,
+                        Opnamedatum = result.woninggegevens.opnamedatum
+                    }
+                };
+            }
+            catch (Exception exception)
+            {
+                throw GetFaultException(exception);
+            }
         }
 
         /// <inheritdoc/>

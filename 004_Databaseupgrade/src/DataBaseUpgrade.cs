@@ -87,6 +87,7 @@ namespace Database_upgrade
         private string database = string.Empty;
         private string user = string.Empty;
         private string password = string.Empty;
+        private string dbUser = string.Empty;
         public const string SqlCommandFailed = "SQL Command failed.";
         private bool error;
         private int dbVersie;
@@ -255,6 +256,7 @@ namespace Database_upgrade
             database = txtDBNaam.Text;
             user = txtroot.Text;
             password = txtRootPass.Text;
+            dbUser = txtDbUser.Text;
             geupdate = false;
             State = States.upgrading;
             // False here means no newer script exists, so the run ends without starting the
@@ -303,6 +305,7 @@ namespace Database_upgrade
             var connectionString = string.IsNullOrEmpty(arguments.ConnectionString)
                 ? $"Server={server};Database={database};{userPart}"
                 : arguments.ConnectionString;
+            sqlConnection?.Dispose();
             sqlConnection = new SqlConnection(connectionString);
             try
             {
@@ -619,7 +622,8 @@ namespace Database_upgrade
         {
             if (State == States.postUpgrade)
             {
-                upgradeFile = FinalScript;
+                // Beside the exe, as the update scripts, whatever the current folder is.
+                upgradeFile = Path.Combine(Application.StartupPath, FinalScript);
             }
         }
 
@@ -646,6 +650,7 @@ namespace Database_upgrade
         {
             State = States.finished;
             Cursor = Cursors.Default;
+            sqlConnection?.Close();
             // With CloseAfterRun the application exits without any message, also after an error.
             if (arguments.CloseAfterRun)
             {
@@ -1092,7 +1097,7 @@ namespace Database_upgrade
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message);
+                ShowMessageBox(ex.Message);
                 return (false, null, null);
             }
         }
@@ -1370,23 +1375,25 @@ namespace Database_upgrade
             if (string.IsNullOrEmpty(updatebestand)) throw new ArgumentNullException("updatebestand");
             var queries = string.Empty;
 
-            // If reading the file fails, the message is shown and the text stays empty. That empty
-            // text is still written and run below.
+            // If reading the file fails, the message is shown and the script counts as failed, so
+            // the run ends below.
             try
             {
                 queries = File.ReadAllText(updatebestand);
-                // #USER# is always replaced with the database user from the form. #DATABASENAAM#
-                // is replaced only outside automode, so in automode the script text keeps that
-                // placeholder.
-                queries = queries.Replace("#USER#", txtDbUser.Text.Trim());
+                // #USER# is always replaced with the database user from the form, as read when the
+                // upgrade started. #DATABASENAAM# is replaced only outside automode, so in automode
+                // the script text keeps that placeholder.
+                queries = queries.Replace("#USER#", dbUser.Trim());
                 if (!arguments.Automode)
                 {
-                    queries = queries.Replace("#DATABASENAAM#", txtDBNaam.Text.Trim());
+                    queries = queries.Replace("#DATABASENAAM#", database.Trim());
                 }
             }
             catch (Exception ex)
             {
                 ShowMessageBox(ex.Message);
+                Log.Error(ex.Message);
+                error = true;
             }
 
             try
@@ -1431,6 +1438,7 @@ namespace Database_upgrade
                 {
                     Log.Error(string.Format("Database {0} updaten naar versie {1} (gedeeltelijk) mislukt",
                         database, dbVersie));
+                    Program.SetExitValue(ExitCodes.ErrorExecutingScript, arguments);
                     // This sets the field, not the property, so EnableDisableControls is not run
                     // from this worker thread. The postUpgrade state makes the completed handler
                     // finish the run instead of picking another script.

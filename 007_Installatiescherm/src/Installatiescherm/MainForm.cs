@@ -80,8 +80,8 @@ namespace Installatiescherm
             var applicationPath = Path.Combine(applicationFolder, applicationName);
 
             // In .NET Framework, UseShellExecute defaults to true, so the shell starts the setup
-            // and can show its elevation prompt.
-            var applicationProcess = new Process {StartInfo = {FileName = applicationPath, WorkingDirectory = applicationFolder}};
+            // and can show its elevation prompt. Disposing releases the handle; the setup runs on.
+            using var applicationProcess = new Process {StartInfo = {FileName = applicationPath, WorkingDirectory = applicationFolder}};
 
             try
             {

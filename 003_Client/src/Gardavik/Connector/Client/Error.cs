@@ -5,7 +5,7 @@ namespace Gardavik.Connector.Client
 {
     public static class Error
     {
-        internal const string Erroverig199 = "199-Overige foutmelding: ";
+        internal const string ErrorOverig199 = "199-Overige foutmelding: ";
         /// <summary>
         /// The error text must begin with a three-digit code. For "199-Overige foutmelding: " the
         /// code is 199 and the message is "-Overige foutmelding: ". Text shorter than three
@@ -28,7 +28,7 @@ namespace Gardavik.Connector.Client
             // Empty or null error text falls back to the general 199 code.
             if (string.IsNullOrEmpty(error))
             {
-                error = Erroverig199;
+                error = ErrorOverig199;
             }
             successful = false;
             errorOut = 0;

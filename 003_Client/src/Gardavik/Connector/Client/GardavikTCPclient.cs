@@ -5,7 +5,6 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using Gardavik.Connector.Client;
 
 namespace Gardavik.Connector.Client
 {
@@ -328,7 +327,7 @@ namespace Gardavik.Connector.Client
 
                 // The terminator is added after the replacement, so it is the only '\n' in the
                 // line unless the caller passed a lone LF.
-                line = line + Convert.ToChar(EndOfLine); //mark end of the line to the server
+                line = line + EndOfLine; //mark end of the line to the server
                 strm = tcpclient.GetStream();
 
                 // Latin-1, one byte per character, as the lines are read back: accented letters in
@@ -406,9 +405,9 @@ namespace Gardavik.Connector.Client
             var okeOrFail = false;
             string answer;
 
-            var bbyte = new byte[1];
+            var singleByte = new byte[1];
 
-            var bs = new StringBuilder();
+            var received = new StringBuilder();
             iout = 0;
             // eerste lijn moet OK of FAIL zijn
             try
@@ -417,15 +416,15 @@ namespace Gardavik.Connector.Client
                 strm = tcpclient.GetStream();
                 // Bytes are read one at a time and cast to char, so only single-byte characters
                 // arrive intact; a closed stream ends the loop with whatever text has been read.
-                while (strm.Read(bbyte, Offset, 1) > 0)
+                while (strm.Read(singleByte, Offset, 1) > 0)
                 {
-                    if (Convert.ToChar(bbyte[0]) == EndOfLine)
+                    if (Convert.ToChar(singleByte[0]) == EndOfLine)
                     {
                         break;
                     }
-                    bs.Append(Convert.ToChar(bbyte[0]));
+                    received.Append(Convert.ToChar(singleByte[0]));
                 }
-                answer = bs.ToString();
+                answer = received.ToString();
 
                 if (answer.ToLowerInvariant() == "ok")
                 {
@@ -451,19 +450,19 @@ namespace Gardavik.Connector.Client
 
             if (success)
             {
-                bs = new StringBuilder();
+                received = new StringBuilder();
 
                 try
                 {
-                    while (strm.Read(bbyte, Offset, 1) > 0)
+                    while (strm.Read(singleByte, Offset, 1) > 0)
                     {
-                        if (Convert.ToChar(bbyte[0]) == EndOfLine)
+                        if (Convert.ToChar(singleByte[0]) == EndOfLine)
                         {
                             break;
                         }
-                        bs.Append(Convert.ToChar(bbyte[0]));
+                        received.Append(Convert.ToChar(singleByte[0]));
                     }
-                    answer = bs.Replace(EndOfLineString, EndOfLineCarriageReturn).ToString();
+                    answer = received.Replace(EndOfLineString, EndOfLineCarriageReturn).ToString();
                     if (okeOrFail)
                     {
                         message = answer;
@@ -617,16 +616,16 @@ namespace Gardavik.Connector.Client
                     Connector.Log.Info(string.Format("Aantalbytes:{0} ",aantalBytes));
                     // A read can return fewer bytes than asked for, so the loop counts down by the
                     // number actually read. A read that returns 0 means the peer closed early.
-                    var bytesgetal = strm.Read(bytes, Offset, Buffersize);
-                    if (bytesgetal == 0)
+                    var bytesRead = strm.Read(bytes, Offset, Buffersize);
+                    if (bytesRead == 0)
                     {
                         throw new IOException("Verbinding gesloten, " + aantalBytes + " bytes van het bestand ontbreken");
                     }
-                    for (var i = 0; i < bytesgetal; i++)
+                    for (var i = 0; i < bytesRead; i++)
                     {
                         memstr.WriteByte(bytes[i]);
                     }
-                    aantalBytes -= bytesgetal;
+                    aantalBytes -= bytesRead;
                 }
 
                 strm.Flush();
@@ -691,39 +690,39 @@ namespace Gardavik.Connector.Client
                 // A numeric field that does not parse becomes 0 instead of failing the whole
                 // record.
                 float.TryParse(ReceiveSingleLine(), NumberStyles.Float, CultureInfo.InvariantCulture,
-                    out var floatoutA);
-                adresset.Gebruiksoppervlakte =  floatoutA;
+                    out var gebruiksoppervlakte);
+                adresset.Gebruiksoppervlakte = gebruiksoppervlakte;
                 adresset.ReferentieAfgemeld = ReceiveSingleLine();
                 adresset.Afmeldnummer = ReceiveSingleLine();
-                float.TryParse(ReceiveSingleLine(), NumberStyles.Float, CultureInfo.InvariantCulture, out var floatoutB);
-                adresset.AfgemeldeEnergieIndex = floatoutB;
+                float.TryParse(ReceiveSingleLine(), NumberStyles.Float, CultureInfo.InvariantCulture, out var afgemeldeEnergieIndex);
+                adresset.AfgemeldeEnergieIndex = afgemeldeEnergieIndex;
 
                 adresset.AfgemeldEnergielabel = ReceiveSingleLine();
                 float.TryParse(ReceiveSingleLine(), NumberStyles.Float, CultureInfo.InvariantCulture,
-                    out var floatoutC);
-                adresset.AfgemeldeEP2 =  floatoutC;
+                    out var afgemeldeEP2);
+                adresset.AfgemeldeEP2 = afgemeldeEP2;
                 adresset.AfgemeldeOpnamedatum = ReceiveSingleLine();
                 adresset.Afmelddatum = ReceiveSingleLine();
                 adresset.AfgemeldGeldigTot = ReceiveSingleLine();
                 adresset.HuidigeEnergielabel = ReceiveSingleLine();
                 float.TryParse(ReceiveSingleLine(), NumberStyles.Float, CultureInfo.InvariantCulture,
-                    out var floatoutD);
-                adresset.HuidigeEP2 = floatoutD;
+                    out var huidigeEP2);
+                adresset.HuidigeEP2 = huidigeEP2;
                 float.TryParse(ReceiveSingleLine(), NumberStyles.Float, CultureInfo.InvariantCulture,
-                    out var floatoutE);
-                adresset.PrimairEnergieverbruik = floatoutE;
+                    out var primairEnergieverbruik);
+                adresset.PrimairEnergieverbruik = primairEnergieverbruik;
                 float.TryParse(ReceiveSingleLine(), NumberStyles.Float, CultureInfo.InvariantCulture,
-                    out var floatoutF);
-                adresset.Elektraverbruik =  floatoutF;
+                    out var elektraverbruik);
+                adresset.Elektraverbruik = elektraverbruik;
                 float.TryParse(ReceiveSingleLine(), NumberStyles.Float, CultureInfo.InvariantCulture,
-                    out var floatoutG);
-                adresset.Gasverbruik =  floatoutG;
+                    out var gasverbruik);
+                adresset.Gasverbruik = gasverbruik;
                 float.TryParse(ReceiveSingleLine(), NumberStyles.Float, CultureInfo.InvariantCulture,
-                    out var floatoutH);
-                adresset.Warmteverbruik =  floatoutH;
+                    out var warmteverbruik);
+                adresset.Warmteverbruik = warmteverbruik;
                 float.TryParse(ReceiveSingleLine(), NumberStyles.Float, CultureInfo.InvariantCulture,
-                    out var floatoutI);
-                adresset.Co2Uitstoot =  floatoutI;
+                    out var co2Uitstoot);
+                adresset.Co2Uitstoot = co2Uitstoot;
 
 
             }
@@ -741,25 +740,25 @@ namespace Gardavik.Connector.Client
             strm = tcpclient.GetStream();
             string answer;
 
-            var bs = new StringBuilder();
-            var bbyte = new byte[1];
+            var received = new StringBuilder();
+            var singleByte = new byte[1];
 
             try
             {
-                while (strm.Read(bbyte, Offset, 1) > 0)
+                while (strm.Read(singleByte, Offset, 1) > 0)
                 {
-                    if (Convert.ToChar(bbyte[0]) == EndOfLine)
+                    if (Convert.ToChar(singleByte[0]) == EndOfLine)
                     {
                         break;
                     }
-                    bs.Append(Convert.ToChar(bbyte[0]));
+                    received.Append(Convert.ToChar(singleByte[0]));
                 }
                 // Without the end of the line the stream was closed in the middle of the answer.
-                if (bbyte[0] != EndOfLine)
+                if (singleByte[0] != EndOfLine)
                 {
                     throw new IOException("Verbinding gesloten voor het einde van de regel");
                 }
-                answer = bs.ToString();
+                answer = received.ToString();
                 if (Logenabled)
                 {
                     Connector.Log.Info("Answer: " + answer);
@@ -869,7 +868,7 @@ namespace Gardavik.Connector.Client
                 success = SendLine("ACTION=SET");
                 success = SendLine("TYPE=" + type);
                 
-                success = SendLine("VALUE=" + string.Join("|", waarde));
+                success = SendLine("VALUE=" + string.Join(Delimiter, waarde));
                 
                 string answer;
                 success = Execute(out errorOut, out answer);
@@ -1023,7 +1022,7 @@ namespace Gardavik.Connector.Client
         internal bool ListComboList(TYPE type, out List<string> lout, out int errorOut, out string message)
         {
             lout = new List<string>();
-            var lout3 = new List<string>();
+            var comboItems = new List<string>();
             bool success;
             try
             {
@@ -1034,12 +1033,12 @@ namespace Gardavik.Connector.Client
                 if (success)
                 {
                     int.TryParse(message, out var aantal);
-                    success = ReceiveList(aantal, out lout3, out errorOut, out message);
+                    success = ReceiveList(aantal, out comboItems, out errorOut, out message);
                 }
 
                 // Runs even when the list request failed, and an item shorter than three
                 // characters throws.
-                foreach (var item in lout3)
+                foreach (var item in comboItems)
                 {
                     lout.Add(item.Substring(3));
                 }
@@ -1058,26 +1057,26 @@ namespace Gardavik.Connector.Client
             strm = tcpclient.GetStream();
             bool success;
             string answer;
-            var bbyte = new byte[1];
+            var singleByte = new byte[1];
 
-            var bs = new StringBuilder();
+            var received = new StringBuilder();
             count = 0; //totaal aantal bytes.Binnengekome script programma mogelijkheid afhandelen.
             try
             {
                 while (aantal > 0)
                 {
-                    while (strm.Read(bbyte, Offset, 1) > 0)
+                    while (strm.Read(singleByte, Offset, 1) > 0)
                     {
-                        if (Convert.ToChar(bbyte[0]) == '\n')
+                        if (Convert.ToChar(singleByte[0]) == EndOfLine)
                         {
                             break;
                         }
 
-                        bs.Append(Convert.ToChar(bbyte[0]));
+                        received.Append(Convert.ToChar(singleByte[0]));
                     }
                    
-                    answer = bs.ToString();
-                    bs = new StringBuilder();
+                    answer = received.ToString();
+                    received = new StringBuilder();
 
                     if (Logenabled)
                     {
@@ -1111,8 +1110,7 @@ namespace Gardavik.Connector.Client
             bool success;
             try
             {
-                var del = aantal;
-                while (del > 0)
+                while (aantal > 0)
                 {
                     var voorraad = new Deelvoorraad
                     {
@@ -1120,7 +1118,7 @@ namespace Gardavik.Connector.Client
                         Naam = ReceiveSingleLine()
                     };
                     localout.Add(voorraad);
-                    del--;
+                    aantal--;
                 }
                 success = true;
             }

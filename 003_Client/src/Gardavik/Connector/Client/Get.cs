@@ -45,7 +45,7 @@ namespace Gardavik.Connector.Client
         }
 
         /// <summary>
-        /// Name "AdresSet" is as shown; it reads an address set from the server.
+        /// Reads the address set of the current address from the server.
         /// </summary>
         public bool AdresSet(out AddressSetGet adresset, out int errorCode, out string message)
         {

@@ -49,7 +49,7 @@ namespace Gardavik.Connector.Webservice
         #region private delegates
 
         /// <summary>
-        /// This delegate is declared but no shown method uses it.
+        /// No web method uses this delegate.
         /// </summary>
         private delegate bool LijstOphalen(out List<string> response, out int errorCode, out string message);
 

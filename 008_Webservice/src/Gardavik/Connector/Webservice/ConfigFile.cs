@@ -10,7 +10,7 @@ namespace Gardavik.Connector.Webservice
 {
     public class ConfigFile
     {
-        private const string Defaultuser = "d41d8cd98f00b204e9800998ecf8427e"; // leeg
+        private const string EmptyPasswordHash = "d41d8cd98f00b204e9800998ecf8427e"; // leeg
 
         private const string HOST = "127.0.0.1";
 
@@ -18,7 +18,7 @@ namespace Gardavik.Connector.Webservice
 
         private const string DefaultDB = "DEFAULT";
 
-        private const string XMLLogginPath = "/Gardavik_Connector_Soap_Client/Gardavik_ClientConnector/Logging";
+        private const string XMLLoggingPath = "/Gardavik_Connector_Soap_Client/Gardavik_ClientConnector/Logging";
 
         private const string XMLDatabasePath = "/Gardavik_Connector_Soap_Client/Database";
 
@@ -30,14 +30,14 @@ namespace Gardavik.Connector.Webservice
 
         private static readonly ILog Log = LogManager.GetLogger(typeof(SoapConnector));
 
-        private readonly Dictionary<string, string> unamepw = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> userPasswordHashes = new Dictionary<string, string>();
 
         public ConfigFile()
         {
             Host = HOST;
             PortNumber = Port;
             DatabaseName = DefaultDB;
-            unamepw.Add(String.Empty, Defaultuser);
+            userPasswordHashes.Add(String.Empty, EmptyPasswordHash);
         }
 
         public string DatabaseName { get; private set; }
@@ -62,7 +62,7 @@ namespace Gardavik.Connector.Webservice
 
             try
             {
-                XmlNode loggingNode = doc.SelectSingleNode(XMLLogginPath);
+                XmlNode loggingNode = doc.SelectSingleNode(XMLLoggingPath);
                 if (!String.IsNullOrEmpty(loggingNode?.InnerText))
                 {
                     ClientConnectorLog = Convert.ToBoolean(loggingNode.InnerText);
@@ -129,7 +129,7 @@ namespace Gardavik.Connector.Webservice
                     XmlNodeList childNodes = usersNode.ChildNodes;
                     if (childNodes.Count > 0)
                     {
-                        unamepw.Clear();
+                        userPasswordHashes.Clear();
                     }
                     foreach (XmlNode node in childNodes)
                     {
@@ -144,24 +144,24 @@ namespace Gardavik.Connector.Webservice
                         {
                             XmlNode passwordNode = node.SelectSingleNode("Password");
                             // A user listed twice keeps its first password, and the users after it still load.
-                            if (passwordNode != null && !unamepw.ContainsKey(userNameNode.InnerText))
+                            if (passwordNode != null && !userPasswordHashes.ContainsKey(userNameNode.InnerText))
                             {
-                                unamepw.Add(userNameNode.InnerText, passwordNode.InnerText);
+                                userPasswordHashes.Add(userNameNode.InnerText, passwordNode.InnerText);
                             }
                         }
                     }
                 }
 
-                if (unamepw.Count == 0)
+                if (userPasswordHashes.Count == 0)
                 {
-                    unamepw.Add(string.Empty, Defaultuser);
+                    userPasswordHashes.Add(string.Empty, EmptyPasswordHash);
                 }
             }
             catch (Exception)
             {
-                if (unamepw.Count == 0)
+                if (userPasswordHashes.Count == 0)
                 {
-                    unamepw.Add(string.Empty, Defaultuser);
+                    userPasswordHashes.Add(string.Empty, EmptyPasswordHash);
                 }
             }
         }
@@ -182,7 +182,7 @@ namespace Gardavik.Connector.Webservice
             try
             {
                 string hash;
-                unamepw.TryGetValue(user, out hash);
+                userPasswordHashes.TryGetValue(user, out hash);
                 string passwordHash = GetMd5Hash(password);
                 return hash == passwordHash || hash == passwordHash.ToUpperInvariant();
             }

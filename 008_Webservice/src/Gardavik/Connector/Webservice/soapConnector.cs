@@ -6,7 +6,6 @@ using System.Text;
 using Gardavik.Connector.Client;
 using System.Web.Services;
 using log4net;
-using Gardavik.Connector.Webservice;
 using System.IO;
 
 namespace Gardavik.Connector.Webservice
@@ -476,15 +475,13 @@ namespace Gardavik.Connector.Webservice
             if (!CheckLoginAndConnected(rv)) return rv;
             try
             {
-                {
-                    List<string> adressen;
-                    rv.Succesful = connector.List.AdressenRange(addressType, out adressen, out errorCode, out errorMessage);
-                    rv.ErrorCode = errorCode;
-                    // A null list throws here and ends up in the catch, the same as with the
-                    // deelvoorraden.
-                    rv.Value = adressen.ToArray();
-                    rv.ErrorMessage = errorMessage;
-                }
+                List<string> adressen;
+                rv.Succesful = connector.List.AdressenRange(addressType, out adressen, out errorCode, out errorMessage);
+                rv.ErrorCode = errorCode;
+                // A null list throws here and ends up in the catch, the same as with the
+                // deelvoorraden.
+                rv.Value = adressen.ToArray();
+                rv.ErrorMessage = errorMessage;
             }
             catch (Exception ex)
             {
@@ -571,7 +568,7 @@ namespace Gardavik.Connector.Webservice
         [WebMethod(Description = "Inloggen op de webserver", EnableSession = true)]
         public bool Login(string username, string password)
         {
-            bool temp;
+            bool loggedIn;
             // When the config failed to load, conf is null and the login is refused as if the user
             // were not valid.
             if (conf != null && conf.IsValidUser(username, password))
@@ -595,12 +592,12 @@ namespace Gardavik.Connector.Webservice
                     {
                         Log.Info("SoapConnector version:" + versionInfo.Value);
                     }
-                    temp = true;
+                    loggedIn = true;
                 }
                 catch (System.Exception ex)
                 {
                     Log.Error(ex.Message);
-                    temp = false;
+                    loggedIn = false;
                 }
             }
             else
@@ -610,7 +607,7 @@ namespace Gardavik.Connector.Webservice
 
                 return false;
             }
-            return temp;
+            return loggedIn;
         }
 
         [WebMethod(Description = "Uitloggen van the webserver", EnableSession = true)]
@@ -677,14 +674,14 @@ namespace Gardavik.Connector.Webservice
                     string message;
                     if (!connector.GardavikTCPClient.Connect("Webservice", out message))
                     {
-                        Errors.SetError("202-No connection to Gardavik connector: ", message, rv);
+                        Errors.SetError(Errors.ErrNotConnectedConnector, message, rv);
 
                         return rv;
                     }
                 }
                 else
                 {
-                    Errors.SetError("204-Already connected to Gardavik connector", rv);
+                    Errors.SetError(Errors.ErrAllreadyConnectedConnector, rv);
                 }
             }
             catch (Exception ex)
@@ -745,7 +742,7 @@ namespace Gardavik.Connector.Webservice
                 rv.Succesful = connector.GardavikTCPClient.Disconnect();
                 if (!rv.Succesful)
                     {
-                        Errors.SetError("210-Error closing connection with the connector", rv);
+                        Errors.SetError(Errors.ErrDisconnectsConnector, rv);
                     }
             }
             catch (Exception ex)
@@ -1015,7 +1012,7 @@ namespace Gardavik.Connector.Webservice
             {
                 // The code prefix is parsed by Errors.SetError; this one means there was no login
                 // in this session.
-                Errors.SetError("201-Login failed. ", ref goed, ref errorCode, ref errorMessage);
+                Errors.SetError(Errors.ErrNotLoggedIn, ref goed, ref errorCode, ref errorMessage);
             }
             return goed;
         }
@@ -1029,7 +1026,7 @@ namespace Gardavik.Connector.Webservice
             // reported as error 202.
             if (connector == null   || connector.GardavikTCPClient == null || !connector.GardavikTCPClient.Connected)
             {
-                Errors.SetError("202-No connection to Gardavik connector: ", ref goed, ref errorCode, ref errorMessage);
+                Errors.SetError(Errors.ErrNotConnectedConnector, ref goed, ref errorCode, ref errorMessage);
             }
             return goed;
         }

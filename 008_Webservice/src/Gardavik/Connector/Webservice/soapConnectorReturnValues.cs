@@ -1,5 +1,4 @@
 using System;
-using Gardavik.Connector.Webservice;
 
 namespace Gardavik.Connector.Webservice
 {

@@ -583,10 +583,10 @@ namespace Gardavik.Connector.Webservice
 
                 // This call must succeed before the dates are set. A failure here disconnects and
                 // logs off before it returns.
-                var rvset_VHE = sc.Address_SetAddressByVHE("");
-                if (!rvset_VHE.Succesful)
+                var rvSetVhe = sc.Address_SetAddressByVHE("");
+                if (!rvSetVhe.Succesful)
                 {
-                    CopyFaultyReturnValue(rvset_VHE, rv);
+                    CopyFaultyReturnValue(rvSetVhe, rv);
                     DisconnectDB();
                     Logoff();
                     return rv;
@@ -682,14 +682,13 @@ namespace Gardavik.Connector.Webservice
             {
                 // This always fails with ErrorCode 15, and no login or connection is made, so the
                 // credentials are never checked.
-                var rv = new ReturnValueEnumeratielijsten
+                return new ReturnValueEnumeratielijsten
                 {
                     Succesful = false,
                     Value = default(EnumeratieLijsten),
-                    ErrorCode = 15,
+                    ErrorCode = (int)ErrorType.NotImplemented,
                     ErrorMessage = "NOT IMPLEMENTED YET"
                 };
-                return rv;
             }
 
         /// <summary>
@@ -705,9 +704,7 @@ namespace Gardavik.Connector.Webservice
                     (String.IsNullOrEmpty(adresSet.Postcode)) ||
                     (String.IsNullOrEmpty(adresSet.Huisnummer)))
                 {
-                    Errors.SetError(
-                        "260-Niet alle verplichte adresvelden van een object zijn ingevuld (eenheid, postcode, huisnummer)",
-                        retValue);
+                    Errors.SetError(Errors.ErrSetAddressFields, retValue);
                 }
             }
 

@@ -77,14 +77,13 @@ namespace Gardavik.Connector.Webservice
                 // A failed login returns error 201 without opening any database connection.
                 if (!Login(username, password))
                 {
-                    Errors.SetError("201-Login failed. ", rvLogin);
+                    Errors.SetError(Errors.ErrNotLoggedIn, rvLogin);
                     return rvLogin;
                 }
 
                 // After a successful login the connect result becomes the result of the check, so
                 // a connect error counts as failure.
-                var rvConnect = ConnectToDBs();
-                return rvConnect;
+                return ConnectToDBs();
             }
 
         /// <summary>
@@ -106,7 +105,7 @@ namespace Gardavik.Connector.Webservice
                 // opened for it.
                 if (String.IsNullOrEmpty(eenheid))
                 {
-                    Errors.SetError("205-De eenheid waarop het adres gekoppeld moet woren is niet ingevuld", res);
+                    Errors.SetError(Errors.ErrNoEenheid, res);
                     return res;
                 }
 

@@ -531,7 +531,7 @@ namespace Database_upgrade
             }
             else
             {
-                this.windowsUser = true;
+                windowsUser = true;
                 SqlPanel.Visible = false;
             }
         }
@@ -561,8 +561,8 @@ namespace Database_upgrade
                         {
                             for (var serv = 0; serv < 100; serv++)
                             {
-                                var dict = (maj, min, serv);
-                                if (!UpdateFiles.TryGetValue(dict, out var files))
+                                var key = (maj, min, serv);
+                                if (!UpdateFiles.TryGetValue(key, out var files))
                                 {
                                     continue;
                                 }
@@ -707,9 +707,9 @@ namespace Database_upgrade
         /// </summary>
         private (int major, int minor, int service, int iteration) ParseVersion(int version)
         {
-            var removeLeadingZeros = version.ToString("D9");
-            return (int.Parse(removeLeadingZeros.Substring(0, 2)), int.Parse(removeLeadingZeros.Substring(2, 2)),
-                int.Parse(removeLeadingZeros.Substring(4, 2)), int.Parse(removeLeadingZeros.Substring(6, 3)));
+            var padded = version.ToString("D9");
+            return (int.Parse(padded.Substring(0, 2)), int.Parse(padded.Substring(2, 2)),
+                int.Parse(padded.Substring(4, 2)), int.Parse(padded.Substring(6, 3)));
         }
 
         private (bool, int) GetIntVersion(int major, int minor, int service, int iteration) =>
@@ -793,7 +793,7 @@ namespace Database_upgrade
                             // The script number is the three characters before a four-character
                             // extension. "mssql-script-v004.sql" ends in "004.sql", which gives 4.
                             var iteration = int.Parse(file.Substring(file.Length - 7, 3));
-                            UpdateFiles[(major, minor, service)].Add((iteration, file));
+                            UpdateFiles[key].Add((iteration, file));
                         }
                     }
                 }
@@ -1105,14 +1105,14 @@ namespace Database_upgrade
         private bool ExecuteScript(string file)
         {
             // Use SMO (SQL Management Objects) to run the script on the open connection
-            var _Server = new Server(new ServerConnection(sqlConnection));
+            var smoServer = new Server(new ServerConnection(sqlConnection));
             try
             {
                 var queryString = File.ReadAllText(file);
                 // ServerConnection.ExecuteNonQuery accepts scripts split into batches with GO
                 // lines, which a plain SqlCommand does not. The script runs on the same connection
                 // that was opened for the version check.
-                _Server.ConnectionContext.ExecuteNonQuery(queryString);
+                smoServer.ConnectionContext.ExecuteNonQuery(queryString);
             }
             catch (Exception ex)
             {
@@ -1145,7 +1145,7 @@ namespace Database_upgrade
             var debugArguments = new StringBuilder();
             if (!string.IsNullOrEmpty(server))
             {
-                arguments.AppendFormat("-S {0} ", this.server);
+                arguments.AppendFormat("-S {0} ", server);
                 debugArguments.AppendFormat("-S {0} ", server);
             }
 
@@ -1208,9 +1208,9 @@ namespace Database_upgrade
                         try
                         {
                             stream = File.OpenRead(filename);
-                            using (StreamReader b = new StreamReader(stream))
+                            using (StreamReader reader = new StreamReader(stream))
                             {
-                                p.StandardInput.WriteLine(b.ReadToEnd());
+                                p.StandardInput.WriteLine(reader.ReadToEnd());
                             }
                         }
                         finally
@@ -1292,14 +1292,14 @@ namespace Database_upgrade
             if (string.IsNullOrEmpty(e.Data)) return;
             ShowMessageBox("StdErr: " + e.Data);
             Log.ErrorFormat(@"StdErr: {0}", e.Data);
-            this.error = true;
+            error = true;
         }
 
         private void POutputDataReceived(object sender, DataReceivedEventArgs e)
         {
             if (string.IsNullOrEmpty(e.Data)) return;
             Log.InfoFormat(@"StdOut: {0}", e.Data);
-            this.error = false;
+            error = false;
         }
 
         private void DbOutputDataReceived(object sender, DataReceivedEventArgs e)
@@ -1322,7 +1322,7 @@ namespace Database_upgrade
             msTeller++;
             if (msTeller == 3)
             {
-                if (int.TryParse(e.Data, out parsedValue)) this.error = false;
+                if (int.TryParse(e.Data, out parsedValue)) error = false;
                 else
                 {
                     error = true;

@@ -36,7 +36,7 @@ internal static class AssetsEnergieVersion
     /// <summary>
     /// Officiele productversie
     /// </summary>
-    public const string ProductVersion = VersionBase + ".2." + VersionBugfix;
+    public const string ProductVersion = VersionBase + "." + VersionBuild + "." + VersionBugfix;
 
     /// <summary>
     /// Voor file versions kunnen we binnen VersionBase.x hier wat meer kwijt

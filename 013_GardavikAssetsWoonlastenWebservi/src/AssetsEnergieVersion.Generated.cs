@@ -13,10 +13,7 @@ internal static class AssetsEnergieVersion {
     private const string VersionRevision = "26009";
     private const string VersionBuild = "2";
     private const string VersionBugfix = "2";
-    /// <summary>
-    /// Product version has a fixed suffix and does not use the revision constants.
-    /// </summary>
-    public const string ProductVersion = VersionBase + ".2.2";
+    public const string ProductVersion = VersionBase + "." + VersionBuild + "." + VersionBugfix;
     /// <summary>
     /// Built from base, revision and build, e.g. "11.2.26009.2".
     /// </summary>

@@ -147,7 +147,7 @@ namespace Installatiescherm
             linkInstallationManual = new LinkLabel();
             SuspendLayout();
 
-            btnInstallAssetsEnergie.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
+            btnInstallAssetsEnergie.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             btnInstallAssetsEnergie.BackColor = System.Drawing.Color.Transparent;
             btnInstallAssetsEnergie.FlatStyle = FlatStyle.System;
             btnInstallAssetsEnergie.Font = new System.Drawing.Font("Tahoma", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, (byte)(0));
@@ -160,7 +160,7 @@ namespace Installatiescherm
             btnInstallAssetsEnergie.UseVisualStyleBackColor = true;
             btnInstallAssetsEnergie.Click += BtnInstallAssetsEnergieClick;
 
-            btnInstallConnector.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
+            btnInstallConnector.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             btnInstallConnector.BackColor = System.Drawing.Color.Transparent;
             btnInstallConnector.FlatStyle = FlatStyle.System;
             btnInstallConnector.Font = new System.Drawing.Font("Tahoma", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, (byte)(0));
@@ -173,7 +173,7 @@ namespace Installatiescherm
             btnInstallConnector.UseVisualStyleBackColor = true;
             btnInstallConnector.Click += btnInstallConnector_Click;
 
-            btnDbUpgrade.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
+            btnDbUpgrade.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             btnDbUpgrade.BackColor = System.Drawing.Color.Transparent;
             btnDbUpgrade.FlatStyle = FlatStyle.System;
             btnDbUpgrade.Font = new System.Drawing.Font("Tahoma", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, (byte)(0));
@@ -186,7 +186,7 @@ namespace Installatiescherm
             btnDbUpgrade.UseVisualStyleBackColor = true;
             btnDbUpgrade.Click += BtnUpdateClick;
 
-            btnWoonlastenWebservice.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
+            btnWoonlastenWebservice.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             btnWoonlastenWebservice.BackColor = System.Drawing.Color.Transparent;
             btnWoonlastenWebservice.FlatStyle = FlatStyle.System;
             btnWoonlastenWebservice.Font = new System.Drawing.Font("Tahoma", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, (byte)(0));
@@ -199,10 +199,10 @@ namespace Installatiescherm
             btnWoonlastenWebservice.UseVisualStyleBackColor = true;
             btnWoonlastenWebservice.Click += btnWoonlastenWebservice_Click;
 
-            lblBackup.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
+            lblBackup.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             lblBackup.AutoSize = true;
             lblBackup.BackColor = System.Drawing.Color.Transparent;
-            lblBackup.Font = new System.Drawing.Font("Microsoft Sans Serif", 11.25F, (System.Drawing.FontStyle)(System.Drawing.FontStyle.Regular), System.Drawing.GraphicsUnit.Point, (byte)(0));
+            lblBackup.Font = new System.Drawing.Font("Microsoft Sans Serif", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, (byte)(0));
             lblBackup.ForeColor = System.Drawing.Color.Red;
             lblBackup.Location = new System.Drawing.Point(12, 9);
             lblBackup.Name = "lblBackup";

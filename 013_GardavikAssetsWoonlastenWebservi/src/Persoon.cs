@@ -41,9 +41,7 @@ namespace Gardavik.Assets.WoonlastenWebservice.V2.WCFService.Contracts.DataContr
               if (LeeftijdKeuze != LeeftijdKeuzeEnum.Geboortedatum)
               {
                   // Uses the current local time, so the derived date shifts from day to day.
-                  DateTime datum = DateTime.Now;
-                  datum = datum.AddYears(-leeftijd);
-                  return datum.ToString("yyyyMMdd");
+                  return DateTime.Now.AddYears(-leeftijd).ToString("yyyyMMdd");
               }
 
               return this.geboortedatum;

@@ -86,14 +86,14 @@ namespace Gardavik.Assets.WoonlastenWebservice.V2.WCFService
             {
                 // The profile is checked inside GetWoonlastenProfiel, so a null profile comes back
                 // as a validation fault and not as a null reference.
-                var profiel1 = GetWoonlastenProfiel(adres, profiel, huur, servicekosten, isZelfstandigeWoning);
+                var woonlastenProfiel = GetWoonlastenProfiel(adres, profiel, huur, servicekosten, isZelfstandigeWoning);
 
                 return new WoonlastenResponse
                 {
                     Adres = adres,
                     WoonlastenProfielen = new List<WoonlastenProfiel>
                     {
-                        profiel1
+                        woonlastenProfiel
                     }
                 };
 
@@ -192,7 +192,7 @@ namespace Gardavik.Assets.WoonlastenWebservice.V2.WCFService
                 return new BasisprofielenResponse
                 {
                     BasisprofielenDefinitie =
-                        (BasisprofielenDefinitie)ProfielenService.Instance.ReadBasisprofielen<BasisprofielenAlgemeen>(Configuration.GetBaseProfilesPath())
+                        ProfielenService.Instance.ReadBasisprofielen<BasisprofielenAlgemeen>(Configuration.GetBaseProfilesPath())
                 };
             }
             catch (Exception exception)

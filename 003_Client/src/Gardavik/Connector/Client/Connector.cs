@@ -9,7 +9,7 @@ namespace Gardavik.Connector.Client
     [System.Runtime.InteropServices.ComVisible(false)]
     public class Connector
     {
-        public const int MajorVersion = 80;
+        public const int MajorVersion = ConnectorVersion.MAJORVERSION;
         internal const int TIMEOUT = 5000;
         internal const int RETRIES = 3;
         /// <summary>

@@ -10,7 +10,7 @@ namespace Gardavik.Assets.WoonlastenWebservice.V2.Services
 {
     public static class ValidatieService
     {
-        private const string PostcodePatern = "^[1-9]{1}[0-9]{3} ?[A-Z]{2}$";
+        private const string PostcodePattern = "^[1-9]{1}[0-9]{3} ?[A-Z]{2}$";
         /// <summary>
         /// Incomes of -1 or lower fail; together with the Math.Max floor in ValidateProfiel, this
         /// never fails in practice.
@@ -102,7 +102,7 @@ namespace Gardavik.Assets.WoonlastenWebservice.V2.Services
 
             // The input is trimmed and the case is ignored, so "1234ab" and " 1234 AB " both pass.
             // A first digit of 0 fails.
-            var rePostcode = new Regex(PostcodePatern, RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            var rePostcode = new Regex(PostcodePattern, RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
             if (!rePostcode.IsMatch(postcode.Trim()))
             {

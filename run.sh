@@ -26,7 +26,7 @@ winforms() {
 
 case "${1:-}" in
   woonlasten)
-    cd 012_WCFServiceHost/bin/Debug
+    cd WoonlastenServiceHost/bin/Debug
     exec mono WoonlastenServiceHost.exe
     ;;
   soap)
@@ -34,7 +34,7 @@ case "${1:-}" in
     ;;
   upgrade)
     sqlserver
-    cd 004_Databaseupgrade/bin/Debug
+    cd database-upgrade/bin/Debug
     winforms database-upgrade.exe "${@:2}"
     ;;
   installatiescherm)

@@ -23,7 +23,7 @@ namespace BackEnd.Tests
             var port = StandIns.FreePort();
             Url = $"http://127.0.0.1:{port}/WoonlastenService";
             var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "woonlasten-" + port)).FullName;
-            var bin = StandIns.PathOf("012_WCFServiceHost", "bin", "Debug");
+            var bin = StandIns.PathOf("WoonlastenServiceHost", "bin", "Debug");
             foreach (var file in Directory.GetFiles(bin)) File.Copy(file, Path.Combine(dir, Path.GetFileName(file)), true);
 
             var config = File.ReadAllText(Path.Combine(bin, "WoonlastenServiceHost.exe.config"))

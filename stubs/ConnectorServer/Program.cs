@@ -1,5 +1,5 @@
 // Stand-in for the Connector service: a TCP server on 127.0.0.1 that speaks the line protocol of
-// the Connector client (003_Client, GardavikTCPclient) and keeps a housing stock in memory, loaded
+// the Connector client (GardavikTCPclient) and keeps a housing stock in memory, loaded
 // from an XML data file. Every answer is computed from that stock and from what earlier commands
 // changed in it. Usage: mono ConnectorServer.exe [data file] [port]
 // (defaults: voorraad.xml beside the exe, 25000; port 0 picks a free one).

@@ -32,10 +32,10 @@ namespace Gardavik.Connector.Client
             {
                 // The version is the first ';'-separated field of the reply, e.g. "80;x" gives 80.
                 // A non-numeric field yields 0 and the call still counts as successful.
-                string[] getal = message.Split(';');
+                string[] velden = message.Split(';');
                 try
                 {
-                    versionDb = int.Parse(getal[0]);
+                    versionDb = int.Parse(velden[0]);
                 }
                 catch
                 {

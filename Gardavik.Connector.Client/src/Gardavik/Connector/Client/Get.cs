@@ -59,11 +59,11 @@ namespace Gardavik.Connector.Client
         {
             // Starts as Guid.Empty so it has a defined value when the call fails.
             response = Guid.Empty;
-            string response2;
-            bool success = tcpClient.GetString(TYPE.ID, out response2, out errorCode, out message);
+            string idText;
+            bool success = tcpClient.GetString(TYPE.ID, out idText, out errorCode, out message);
             // The call is true only if the request succeeded and the reply parses as a Guid; if
             // parsing fails, response is left as Guid.Empty.
-            return success && Guid.TryParse(response2, out response);
+            return success && Guid.TryParse(idText, out response);
         }
 
         /// <summary>
